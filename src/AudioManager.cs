@@ -151,7 +151,7 @@ public class AudioManager
     /// go to ManageClusterAudio and UI button and shop sounds always play. Any other event plays
     /// only if more than 0.15 s of real time has passed since its last recorded post.
     /// </summary>
-    public static void PlaySound(string eventName, GameObject SoundHolder, bool isPausable)
+    public static void PlaySound(string eventName, GameObject SoundHolder, bool isPausable = false)
     {
         if (!masterPause)
         {
@@ -189,7 +189,7 @@ public class AudioManager
     /// <summary>
     /// Overload that plays on the shared holder and recreates the holder if it has been destroyed.
     /// </summary>
-    public static void PlaySound(string eventName, bool isPausable)
+    public static void PlaySound(string eventName, bool isPausable = false)
     {
         if (SoundHolder == null)
         {
@@ -262,7 +262,7 @@ public class AudioManager
     /// Stops only the first tracked instance with this name, fading over fade seconds. When nothing
     /// matches, Remove(null) finds nothing and leaves the list unchanged.
     /// </summary>
-    public static void StopSound(string eventName, float fade)
+    public static void StopSound(string eventName, float fade = 1f)
     {
         uint id = AkSoundEngine.GetIDFromString(eventName);
 

@@ -110,7 +110,7 @@ public class GameAnalyticsManager : MonoBehaviour {
 
             Heyzap.HeyzapAds.SetGdprConsent(Singleton<ReadWriteSaveManager>.Instance.GetData("options_gdpr", false));
 
-            Singleton<PopupManager>.Instance.Close(1);
+            Singleton<PopupManager>.Instance.Close(1, false);
         }
         else
         {

@@ -107,7 +107,7 @@ public class HazardControllerBomb : HazardController
             {
                 // Reaching the despawner may show the bomb tip, but only from Medium difficulty
                 // upward.
-                if (Singleton<ProgressionManager>.Instance.Difficulty >= ProgressionManager.DifficultyType.Medium)
+                if (Singleton<ProgressionManager>.Instance.Difficulty >= Difficulty.Normal)
                 {
                     Singleton<PlayableTutorialManager>.Instance.DecideToShowInfo("bomb", 0.05f);
                 }

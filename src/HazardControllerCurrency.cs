@@ -45,7 +45,7 @@ public class HazardControllerCurrency : HazardController
             {
                 // A gem that leaves the screen may show the currency tip from Medium difficulty
                 // upward.
-                if (Singleton<ProgressionManager>.Instance.Difficulty >= ProgressionManager.DifficultyType.Medium)
+                if (Singleton<ProgressionManager>.Instance.Difficulty >= Difficulty.Normal)
                 {
                     Singleton<PlayableTutorialManager>.Instance.DecideToShowInfo("currency", 0.05f);
                 }

@@ -50,7 +50,7 @@ public class HazardControllerDefault : HazardController
                     PayloadController.Instance.StopVulnerable();
                     // Health drops before the hearts display refreshes, so Refresh reads the
                     // post-hit value.
-                    PayloadController.Instance.Health.Hurt();
+                    PayloadController.Instance.Health.Hurt(1);
 
                     //HeartsController
                     HeartsManager.Instance.Refresh(PayloadController.Instance.Health.Current);

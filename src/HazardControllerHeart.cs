@@ -35,7 +35,7 @@ public class HazardControllerHeart : HazardController
             else if (collider2D.CompareTag("Despawner"))
             {
                 // Missed hearts feed the tutorial prompt only from Normal difficulty upward.
-                if (ProgressionManager.Instance.Difficulty >= ProgressionManager.Difficulties.Normal)
+                if (ProgressionManager.Instance.Difficulty >= Difficulty.Normal)
                 {
                     PlayableTutorialManager.Instance.DecideToShowInfo("heart", 0.05f);
                 }

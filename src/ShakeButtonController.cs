@@ -16,7 +16,7 @@ public class ShakeButtonController : MonoBehaviour
     public void Toggle()
     {
         // The flip is written to disk at once, so the choice survives a restart.
-        Singleton<ReadWriteSaveManager>.Instance.GameData.OptionsScreenShake = !Singleton<ReadWriteSaveManager>.Instance.GameData.OptionsScreenShake;
+        Singleton<ReadWriteSaveManager>.Instance.SetData("options_screenshake", !Singleton<ReadWriteSaveManager>.Instance.GetData("options_screenshake", true));
         Singleton<ReadWriteSaveManager>.Instance.Write();
 
         UpdateButton();
@@ -28,7 +28,7 @@ public class ShakeButtonController : MonoBehaviour
     private void UpdateButton()
     {
         // Also run from Awake so the sprite matches the saved value before the first toggle.
-        if(Singleton<ReadWriteSaveManager>.Instance.GameData.OptionsScreenShake)
+        if(Singleton<ReadWriteSaveManager>.Instance.GetData("options_screenshake", true))
         {
             image.sprite = ShakeOnSprite;
         }

@@ -16,7 +16,7 @@ public class VibrateButtonController : MonoBehaviour
     public void Toggle()
     {
         // The flip is written to disk at once, so the choice survives a restart.
-        Singleton<ReadWriteSaveManager>.Instance.GameData.OptionsVibrate = !Singleton<ReadWriteSaveManager>.Instance.GameData.OptionsVibrate;
+        Singleton<ReadWriteSaveManager>.Instance.SetData("options_vibrate", !Singleton<ReadWriteSaveManager>.Instance.GetData("options_vibrate", true));
         Singleton<ReadWriteSaveManager>.Instance.Write();
 
         UpdateButton();
@@ -28,7 +28,7 @@ public class VibrateButtonController : MonoBehaviour
     private void UpdateButton()
     {
         // Also run from Awake so the sprite matches the saved value before the first toggle.
-        if(Singleton<ReadWriteSaveManager>.Instance.GameData.OptionsVibrate)
+        if(Singleton<ReadWriteSaveManager>.Instance.GetData("options_vibrate", true))
         {
             image.sprite = VibrateOnSprite;
         }

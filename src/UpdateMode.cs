@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether a visual change snaps at once or animates over time.
+/// </summary>
+public enum UpdateMode
+{
+    Immediate,
+    Gradual
+}
