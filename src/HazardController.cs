@@ -16,6 +16,7 @@ public abstract class HazardController : MonoBehaviour
     public string ClusterTag { get; private set; }
 
     private Rigidbody2D rigidbody2DHazard;
+    private float timeSpawned;
 
     /// <summary>
     /// Sets up a cluster obstacle: its size and mass come from the cluster.
@@ -35,6 +36,7 @@ public abstract class HazardController : MonoBehaviour
         ClusterTag = clusterTag;
         IsAffectedByGravityOnHit = isAffectedByGravityOnHit;
         isInScene = false;
+        timeSpawned = Time.time;
 
         rigidbody2DHazard = GetComponent<Rigidbody2D>();
         rigidbody2DHazard.velocity = Vector2.zero;
@@ -75,10 +77,13 @@ public abstract class HazardController : MonoBehaviour
     protected abstract void OnTriggerEnter2DBonus(Collider2D collider2D);
 
     // Scrolls with the travel, like the background and the spawner's zone checker; pushes and
-    // gravity move the body on top of that.
+    // gravity move the body on top of that. A hazard that has not reached the screen within
+    // SpawnerManager's TimeBeforeDespawnMax (e.g. one knocked away above it) is despawned.
     private void FixedUpdate()
     {
         transform.position += Vector3.down * Singleton<ProgressionManager>.Instance.MetersPerSecond * Time.fixedDeltaTime;
+
+        if (!isInScene && Time.time - timeSpawned > Singleton<SpawnerManager>.Instance.TimeBeforeDespawnMax) Despawn();
     }
 
     private void OnCollisionEnter2D(Collision2D collision2D)

@@ -102,7 +102,7 @@ namespace UnityEngine
             Input.Update();
             RunStarts();
             CallAll("Update");
-            RunCoroutines(false);
+            RunCoroutines();
             CallAll("LateUpdate");
             foreach (AsyncOperation op in operations.ToArray())
                 if (op.frame < FrameCount)
@@ -112,13 +112,9 @@ namespace UnityEngine
                     catch (Exception e) { Debug.LogException(e); }
                     op.isDone = true;
                 }
-            RunCoroutines(true);
-            foreach (var d in doomed.ToArray())
-                if (d.at <= Time.gameTime)
-                {
-                    doomed.Remove(d);
-                    DestroyNow(d.obj);
-                }
+            var due = doomed.FindAll(d => d.at <= Time.gameTime);
+            doomed.RemoveAll(d => d.at <= Time.gameTime);
+            foreach (var d in due) DestroyNow(d.obj);
             Compact();
         }
 
@@ -179,13 +175,14 @@ namespace UnityEngine
             return c;
         }
 
+        // Its callers take the results at once, so the lists are not copied.
         internal static IEnumerable<Object> Find(Type type, bool includeInactive)
         {
-            foreach (GameObject g in objects.ToArray())
+            foreach (GameObject g in objects)
             {
                 if (g.destroyed || g.RootObject.prefab || !includeInactive && !g.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(g)) yield return g;
-                foreach (Component c in g.comps.ToArray())
+                foreach (Component c in g.comps)
                     if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
             }
         }
@@ -355,7 +352,7 @@ namespace UnityEngine
             if (routine == null) throw new NullReferenceException("routine is null");
             if (!b.go.Live || !b.go.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + b.name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + b.name + "' is inactive!");
                 return null;
             }
             var c = new Coroutine { owner = b, routine = routine };
@@ -409,20 +406,18 @@ namespace UnityEngine
             }
         }
 
-        static void RunCoroutines(bool endOfFrame)
+        // After Update: a wait for null resumes on the next frame, WaitForSeconds once its game time has passed.
+        static void RunCoroutines()
         {
             foreach (Coroutine c in routines.ToArray())
             {
-                if (c.done || c.wait is WaitForEndOfFrame != endOfFrame) continue;
                 bool ready = c.wait switch
                 {
-                    WaitForEndOfFrame _ => true,
                     WaitForSeconds _ => c.frame < FrameCount && Time.gameTime >= c.until - 1e-6,
                     Coroutine other => other.done,
-                    AsyncOperation op => op.isDone,
                     _ => c.frame < FrameCount,
                 };
-                if (ready) Step(c);
+                if (!c.done && ready) Step(c);
             }
         }
 

@@ -27,8 +27,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
     // Runs as a nested routine: checked right away, then once a frame after Update.
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -62,7 +60,6 @@ namespace UnityEngine.SceneManagement
         internal readonly SceneRec rec;
         internal Scene(SceneRec rec) { this.rec = rec; }
         public string name => rec?.name;
-        public bool isLoaded => rec != null && rec.loaded;
     }
 
     // Scenes are the builders registered with Engine.RegisterScene; an operation completes on the next frame.
@@ -81,7 +78,6 @@ namespace UnityEngine.SceneManagement
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     // Listeners are plain delegates; those the scene builder adds stand for the inspector's persistent ones.
     [Serializable]
@@ -107,13 +103,5 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.RemoveAll(d => d.Equals(call));
         public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.RemoveAll(d => d.Equals(call));
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in calls.ToArray()) a(arg0); }
     }
 }

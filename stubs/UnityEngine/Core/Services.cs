@@ -21,7 +21,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup => (float)realTime;
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount => Engine.FrameCount;
 
         internal static void Advance(double dt)
         {
@@ -45,17 +44,13 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        BackQuote = 96, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        None = 0, BackQuote = 96, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
     }
 
     // One finger and the keyboard, fed by Engine.Touch / Release / PressKey and updated once a frame.
@@ -70,7 +65,6 @@ namespace UnityEngine
         public static int touchCount => count;
         public static Touch GetTouch(int index) => index < count ? touch : throw new ArgumentException("Index out of bounds.");
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
 
         internal static void SetTouch(Vector2 position)
         {
@@ -95,10 +89,9 @@ namespace UnityEngine
             if (began) phase = TouchPhase.Began;
             else if (released) phase = TouchPhase.Ended;
             else if (finger != touch.position) phase = TouchPhase.Moved;
-            Vector2 delta = began ? Vector2.zero : finger - touch.position;
             if (!began && released) down = released = false;
             began = false;
-            touch = new Touch { fingerId = 0, position = finger, deltaPosition = delta, phase = phase };
+            touch = new Touch { position = finger, phase = phase };
             count = 1;
         }
 
@@ -136,7 +129,7 @@ namespace UnityEngine
         public static void LogError(object message) => Console.WriteLine("Error: " + Text(message));
         // The message and the game's part of the stack (up to where the engine called it).
         public static void LogException(Exception exception) => Console.WriteLine(exception.GetType().Name + ": " + exception.Message
-            + "\n" + string.Join("\n", (exception.StackTrace ?? "").Split('\n').TakeWhile(l => !l.Contains("System.Reflection.") && !l.Contains("InvokeStub_"))));
+            + "\n" + string.Join("\n", (exception.StackTrace ?? "").Split('\n').TakeWhile(l => !l.Contains("System.Reflection.") && !l.Contains("InvokeStub_") && !l.Contains(" UnityEngine.Engine."))));
         static string Text(object message) => message == null ? "Null" : message.ToString();
     }
 
@@ -170,16 +163,32 @@ namespace UnityEngine
         public static void Vibrate() => Console.WriteLine("Vibrate");
     }
 
-    // Value holders (nothing is drawn). The stand-in lets the scene builder make them with new.
-    public class Texture : Object { }
+    // Value holders (nothing is drawn).
+    public class Texture : Object
+    {
+        protected Texture() { }
+    }
 
-    public sealed class Sprite : Object { }
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height) { }
+    }
+
+    public sealed class Sprite : Object
+    {
+        Sprite() { }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
+    }
 
     public class TextAsset : Object
     {
-        public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) => new Shader { objName = name };
     }
 
     public class Material : Object
@@ -187,7 +196,8 @@ namespace UnityEngine
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
 
-        public Material() { }
+        internal Material() { }
+        public Material(Shader shader) { }
 
         public Material(Material source)
         {
