@@ -126,4 +126,10 @@ public class ReadWriteSaveManager : Singleton<ReadWriteSaveManager>
             }
         }
     }
+
+    // What is still held in memory reaches the disk when the game quits.
+    private void OnApplicationQuit()
+    {
+        Write();
+    }
 }

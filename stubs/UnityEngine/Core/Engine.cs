@@ -301,7 +301,7 @@ namespace UnityEngine
                 }
         }
 
-        static void CallAll(string message)
+        internal static void CallAll(string message)
         {
             foreach (MonoBehaviour b in behaviours.ToArray())
                 if (b.onEnabled && b.started && !b.destroyed) Send(b, message);

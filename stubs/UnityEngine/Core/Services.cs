@@ -116,7 +116,11 @@ namespace UnityEngine
         public static string version => "1.0";
         public static string productName => "Game";
         public static string persistentDataPath => Engine.DataPath;
-        public static void Quit() => Engine.QuitRequested = true;
+        public static void Quit()
+        {
+            Engine.QuitRequested = true;
+            Engine.CallAll("OnApplicationQuit");
+        }
         public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
     }
 

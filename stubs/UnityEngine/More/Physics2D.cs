@@ -166,12 +166,15 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float mass = 1f;
+        float m_Mass = 1f;
         public float gravityScale = 1f;
         public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
         Vector2 force;
         bool moving;
         Vector2 moveTarget;
+
+        // As in the engine, a mass never drops below 0.0001.
+        public float mass { get => m_Mass; set => m_Mass = Mathf.Max(value, 0.0001f); }
 
         public Vector2 position
         {

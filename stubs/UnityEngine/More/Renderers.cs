@@ -36,9 +36,18 @@ namespace UnityEngine
         public string name { get; set; }
     }
 
+    /// <summary>An event of the clip that a trigger plays: calls functionName on the object's scripts at time.</summary>
+    public class AnimationEvent
+    {
+        public string trigger;
+        public float time;
+        public string functionName;
+    }
+
     /// <summary>
-    /// No state machine: triggers are accepted and dropped. The scene builder gives an animator its
-    /// parameter names by setting <see cref="parameters"/> (the engine reads them from the controller asset).
+    /// No state machine: a trigger only fires its clip's events. The scene builder gives an animator its
+    /// parameter names and clip events by setting <see cref="parameters"/> and <see cref="events"/> (the engine
+    /// reads them from the controller and clip assets).
     /// </summary>
     public class Animator : Behaviour
     {
@@ -46,7 +55,20 @@ namespace UnityEngine
 
         public AnimatorControllerParameter[] parameters { get => m_Parameters; set => m_Parameters = value; }
 
-        public void SetTrigger(string name) { }
+        public AnimationEvent[] events = new AnimationEvent[0];
+
+        public void SetTrigger(string name)
+        {
+            foreach (AnimationEvent e in events)
+                if (e.trigger == name) GetComponent<MonoBehaviour>().StartCoroutine(Fire(e));
+        }
+
+        System.Collections.IEnumerator Fire(AnimationEvent e)
+        {
+            yield return new WaitForSeconds(e.time);
+            gameObject.SendMessage(e.functionName, null, SendMessageOptions.DontRequireReceiver);
+        }
+
         public void ResetTrigger(string name) { }
     }
 
