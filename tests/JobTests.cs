@@ -30,6 +30,8 @@ public class JobTests
     // Short taps above the payload: each new touch grows the reticle, which pushes the falling ice away.
     static readonly string[] Guard = { "touch 540 672", "wait 0.2", "release", "wait 0.02" };
 
+    static string[] Guarding(int times) => Enumerable.Repeat(Guard, times).SelectMany(c => c).ToArray();
+
     // Plays until done() holds, guarding the payload or not; with a failure message, fails the test when it doesn't
     // within the time. Returns what was printed meanwhile.
     static string Until(Session game, Func<bool> done, double seconds, string failure = null, bool guard = false)
@@ -39,6 +41,13 @@ public class JobTests
         Assert.True(failure == null || done(), failure);
         return printed;
     }
+
+    static void Shows(string screen, params string[] parts)
+    {
+        foreach (string part in parts) Assert.Contains(part, screen);
+    }
+
+    static int Count(string screen, string part) => Regex.Matches(screen, Regex.Escape(part)).Count;
 
     static T Live<T>(Func<T, bool> which = null) where T : Component =>
         UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => which == null || which(c));
@@ -55,9 +64,7 @@ public class JobTests
         using var game = new Session();
         Assert.Contains("LoadingPanel", game.Run("show"));
         string title = game.Run("wait 3", "show");
-        Assert.Contains("run None, ui Title, title Title", title);
-        Assert.Contains("PlayButton: Play", title);
-        Assert.Contains("AcceptButton", title);
+        Shows(title, "run None, ui Title, title Title", "PlayButton: Play", "AcceptButton");
         Assert.DoesNotContain("LoadingPanel", title);
     }
 
@@ -69,9 +76,7 @@ public class JobTests
         {
             Assert.Contains("OpenURL: https://privacy.example/policy", game.Run("wait 3", "tap PrivacyPolicyButton"));
             string accepted = game.Run("tap AcceptButton", "wait 1");
-            Assert.Contains("GameAnalytics: initialize", accepted);
-            Assert.Contains("GameAnalytics: command center updated", accepted);
-            Assert.Contains("Heyzap: GDPR consent True", accepted);
+            Shows(accepted, "GameAnalytics: initialize", "GameAnalytics: command center updated", "Heyzap: GDPR consent True");
             Assert.Contains("options_gdpr=True", SaveFile(game));
             Assert.DoesNotContain("PopupHeader", game.Run("show"));
 
@@ -125,13 +130,12 @@ public class JobTests
         using var game = new Session(Veteran("upgrade_head start=2"));
         Assert.DoesNotContain("Payload at", game.Run("wait 2", "show"));
         string covering = game.Run("tap PlayButton", "wait 0.2", "show");
-        Assert.Contains("ui Title", covering);
-        Assert.Contains("TransitionCover: Cover", covering);
+        Shows(covering, "ui Title", "TransitionCover: Cover");
 
         string run = game.Run("wait 1.5", "show");
         Assert.Contains("run Travel, ui Run", run);
         Assert.DoesNotContain("TransitionCover", run);
-        Assert.Equal(3, Regex.Matches(run, "HeartIcon\\(Clone\\): HeartFull").Count);
+        Assert.Equal(3, Count(run, "HeartIcon(Clone): HeartFull"));
         Assert.InRange(Meters(run), 200, 210);
         Assert.Contains("Payload at 0,-6", run);
         Assert.Equal(Difficulty.Hard, Singleton<ProgressionManager>.Instance.Difficulty);
@@ -154,7 +158,7 @@ public class JobTests
         // More clusters come, and special hazards roll with them: gems; bombs only from Normal on.
         bool bomb = false;
         string log = first + later + Until(game, () => (bomb |= Live<HazardControllerBomb>() != null) | Live<HazardControllerCurrency>() != null, 60, "no gem rolled", guard: true);
-        log += game.Run(Enumerable.Repeat(Guard, 16).SelectMany(c => c).ToArray());
+        log += game.Run(Guarding(16));
         Assert.True(Regex.Matches(log, "ClustersSpawned:Easy:").Count >= 2);
         Assert.False(bomb);
     }
@@ -175,8 +179,7 @@ public class JobTests
         Transform follower = Session.Find<ReticleControllerFollower>().transform;
         string moved = game.Run("wait 0.5", "touch 270 960", "wait 0.1", "show");
         Assert.Equal(1, follower.localScale.x);
-        Assert.Contains("LeaderSprite at -2.81,0", moved);
-        Assert.Contains("FollowerSprite at -2.81,0", moved);
+        Shows(moved, "LeaderSprite at -2.81,0", "FollowerSprite at -2.81,0");
 
         string released = game.Run("release", "wait 0.5", "show");
         Assert.Equal(0, follower.localScale.x);
@@ -191,10 +194,8 @@ public class JobTests
         Health health = Singleton<PayloadController>.Instance.Health;
         string hurt = Until(game, () => health.Current < 6, 10, "the ice missed") + game.Run("wait 0.1", "show");
         Assert.Equal(5, health.Current);
-        Assert.Contains("PostEvent sfx_alp_col_hit", hurt);
-        Assert.Contains("Vibrate", hurt);
-        Assert.Contains("CameraShaker: shake 20 20 0.5 0.5", hurt);
-        Assert.Single(Regex.Matches(hurt, "HeartIcon\\(Clone\\): HeartEmpty"));
+        Shows(hurt, "PostEvent sfx_alp_col_hit", "Vibrate", "CameraShaker: shake 20 20 0.5 0.5");
+        Assert.Equal(1, Count(hurt, "HeartIcon(Clone): HeartEmpty"));
 
         // A gem that meets the payload pays. The player pushes one from the side so that, knocked falling, it meets
         // the payload: waits till it is low enough for a push of about 5 m/s, or pushes at once as hard as needed.
@@ -216,7 +217,7 @@ public class JobTests
         for (int run = 1; !heart(); run++)
         {
             Assert.True(run <= 5, "no heart came");
-            if (run > 1) game.Run("tap PauseButton", "tap HomeButton", "wait 1.5", "tap PlayButton", "wait 1.5");
+            if (run > 1) game.Run(StateManager.StateUI == StateUI.Dead ? "tap GiveUpButton" : "tap PauseButton", "tap HomeButton", "wait 1.5", "tap PlayButton", "wait 1.5");
             Until(game, () => health.Current < 6, 10, "the ice missed");
             Until(game, () => heart() || StateManager.StateRun == StateRun.Battle && Live<HazardControllerHeart>() == null, 40, guard: true);
         }
@@ -260,14 +261,12 @@ public class JobTests
         string battle = Until(game, () => StateManager.StateRun == StateRun.Battle, 30, "no boss came", guard: true) + game.Run("wait 1.5", "show");
         Assert.Contains("PostEvent sfx_bos_vo_stormIn", battle);
         Assert.Equal(0, cloud.localPosition.x);
-        Assert.Contains("NemesisBody at 0,6", battle);
-        Assert.Contains("MetersText: ???m", battle);
+        Shows(battle, "NemesisBody at 0,6", "MetersText: ???m");
         Assert.Equal(1, progress.value, 2);
 
         // It shoots (the shot leaves an icicle) and acts (a maneuver).
-        string acts = Until(game, () => Live<HazardController>(h => h.name.StartsWith("Icicle")) != null, 8, "no shot", guard: true) + game.Run(Enumerable.Repeat(Guard, 6).SelectMany(c => c).ToArray());
-        Assert.Contains("PostEvent sfx_bos_abi_castBlizzard", acts);
-        Assert.Contains("PostEvent sfx_bos_abi_sway", acts);
+        string acts = Until(game, () => Live<HazardController>(h => h.name.StartsWith("Icicle")) != null, 8, "no shot", guard: true) + game.Run(Guarding(6));
+        Shows(acts, "PostEvent sfx_bos_abi_castBlizzard", "PostEvent sfx_bos_abi_sway");
 
         // The melter on the reticle burns it; its health bar shows while it burns.
         string burning = game.Run("touch 540 1536", "wait 1", "show");
@@ -289,9 +288,7 @@ public class JobTests
     {
         using var game = new Session(Veteran());
         string paused = game.Run("wait 2", "tap PlayButton", "wait 3", "tap PauseButton", "wait 0.5", "show");
-        Assert.Contains("run Travel, ui Pause", paused);
-        Assert.Contains("HeaderText: Paused", paused);
-        Assert.Contains("PostEvent ww_pause", paused);
+        Shows(paused, "run Travel, ui Pause", "HeaderText: Paused", "PostEvent ww_pause");
         Assert.Equal(0, Time.timeScale);
         Assert.Equal(Meters(paused), Meters(game.Run("wait 2", "show")));
 
@@ -315,28 +312,22 @@ public class JobTests
         Func<string> dieAtTheBoss = () => game.Run("tap PlayButton", "wait 1.5") + Until(game, () => StateManager.StateRun == StateRun.Battle, 30, "no boss came", guard: true)
             + Until(game, () => StateManager.StateUI != StateUI.Run, 60, "the payload didn't die") + game.Run("wait 1.5", "show");
         string dead = game.Run("wait 2") + dieAtTheBoss();
-        Assert.Contains("ui Dead", dead);
-        Assert.Contains("HeaderText: Revive?", dead);
-        Assert.Contains("ReviveButton", dead);
+        Shows(dead, "ui Dead", "HeaderText: Revive?", "ReviveButton");
         Assert.Equal(1, Save.GetData("stats_games_played", 0));
 
         string high = game.Run("tap GiveUpButton", "wait 1.5", "show");
-        Assert.Contains("run None, ui Title, title High", high);
-        Assert.Contains("FocusText: New high score!", high);
-        Assert.Contains("HighestMeterText: 100m", high);
-        Assert.Contains("PlayGames: ReportProgress YOUR_DISTANCE_ACHIEVEMENT_ID_1 100", high);
-        Assert.Contains("PlayGames: ReportScore 100 YOUR_HIGH_SCORE_LEADERBOARD_ID", high);
+        Shows(high, "run None, ui Title, title High", "FocusText: New high score!", "HighestMeterText: 100m",
+            "PlayGames: ReportProgress YOUR_DISTANCE_ACHIEVEMENT_ID_1 100",
+            "PlayGames: ReportScore 100 YOUR_HIGH_SCORE_LEADERBOARD_ID");
 
         // Past half the high score the revive is offered again; the ad revives the payload, and only once a run.
         Assert.Contains("ui Dead", dieAtTheBoss());
         string revived = game.Run("tap ReviveButton", "wait 0.1", "show");
-        Assert.Contains("Heyzap: hide", revived);
-        Assert.Contains("ui Run", revived);
-        Assert.Equal(3, Regex.Matches(revived, "HeartIcon\\(Clone\\): HeartFull").Count);
+        Shows(revived, "Heyzap: hide", "ui Run");
+        Assert.Equal(3, Count(revived, "HeartIcon(Clone): HeartFull"));
         Assert.Contains("Payload at 0,-6", game.Run("wait 1", "show"));
         string over = Until(game, () => StateManager.StateUI != StateUI.Run, 60, "the payload didn't die") + game.Run("wait 1.5", "show");
-        Assert.Contains("run None, ui Title, title Over", over);
-        Assert.Contains("FocusText: Game over", over);
+        Shows(over, "run None, ui Title, title Over", "FocusText: Game over");
     }
 
     [Fact]
@@ -344,31 +335,27 @@ public class JobTests
     {
         using var game = new Session(Veteran("stats_currency=60"));
         string title = game.Run("wait 2", "show");
-        Assert.Contains("ShopButton: ShopNew", title);
-        Assert.Contains("ShopBulbText: 3 NEW!", title);
+        Shows(title, "ShopButton: ShopNew", "ShopBulbText: 3 NEW!");
 
         string shop = game.Run("tap ShopButton", "wait 1", "show");
-        Assert.Contains("UpgradeName: Health Up", shop);
-        Assert.Contains("UpgradeCostText: 50", shop);
-        Assert.Equal(3, Regex.Matches(shop, "Nub\\(Clone\\): NubEmpty").Count);
+        Shows(shop, "UpgradeName: Health Up", "UpgradeCostText: 50");
+        Assert.Equal(3, Count(shop, "Nub(Clone): NubEmpty"));
 
         string bought = game.Run("tap UpgradeButton", "wait 1", "show");
-        Assert.Contains("GemsText: 10", bought);
-        Assert.Contains("UpgradeCostText: 150", bought);
-        Assert.Single(Regex.Matches(bought, "Nub\\(Clone\\): NubFull"));
+        Shows(bought, "GemsText: 10", "UpgradeCostText: 150");
+        Assert.Equal(1, Count(bought, "Nub(Clone): NubFull"));
         Assert.Contains("PostEvent sfx_ui_mnu_shopPurchase", bought);
         Assert.Equal(1, Save.GetData("upgrade_health up", 0));
 
         // Too dear: the button does nothing. Browsing wraps around.
         string dear = game.Run("tap ShopNextButton", "tap UpgradeButton", "wait 1", "show");
-        Assert.Contains("UpgradeName: Head Start", dear);
-        Assert.Contains("GemsText: 10", dear);
+        Shows(dear, "UpgradeName: Head Start", "GemsText: 10");
         Assert.Contains("UpgradeName: Bomb Chance Down", game.Run("tap ShopBackButton", "tap ShopBackButton", "wait 1", "show"));
 
         string back = game.Run("tap ShopExitButton", "wait 1", "show");
         Assert.Matches("(?m)^ShopButton: Shop\r?$", back);
         Assert.DoesNotContain("ShopBulb", back);
-        Assert.Equal(4, Regex.Matches(game.Run("tap PlayButton", "wait 2", "show"), "HeartIcon\\(Clone\\): HeartFull").Count);
+        Assert.Equal(4, Count(game.Run("tap PlayButton", "wait 2", "show"), "HeartIcon(Clone): HeartFull"));
     }
 
     [Fact]
@@ -378,8 +365,7 @@ public class JobTests
         string settings = game.Run("wait 2", "tap SettingsButton", "wait 1", "tap MusicButton", "tap EffectsButton", "tap VibrateButton", "tap ScreenshakeButton", "show");
         Assert.Contains("VersionText: v1.0", settings);
         foreach (string tip in new[] { "Music off", "Effects off", "Vibration off", "Screen shake off" }) Assert.Contains("Tip: " + tip, settings);
-        Assert.Contains("SetRTPCValue Ww_rtpc_mxSlide 0", settings);
-        Assert.Contains("SetRTPCValue Ww_rtpc_sfxSlide 0", settings);
+        Shows(settings, "SetRTPCValue Ww_rtpc_mxSlide 0", "SetRTPCValue Ww_rtpc_sfxSlide 0");
         Assert.False(Save.GetData("options_vibrate", true));
 
         // Without screen shake a hit shakes nothing.
@@ -392,9 +378,7 @@ public class JobTests
         Assert.Contains("PopupHeader: Delete Save", game.Run("tap DeleteSaveButton", "wait 1", "show"));
         Assert.Contains("PopupHeader: Are You Sure?", game.Run("tap AcceptButton", "wait 1", "show"));
         string wiped = game.Run("tap AcceptButton", "wait 2", "show");
-        Assert.Contains("ui Title", wiped);
-        Assert.Contains("GemsText: 0", wiped);
-        Assert.Contains("SetRTPCValue Ww_rtpc_mxSlide 100", wiped);
+        Shows(wiped, "ui Title", "GemsText: 0", "SetRTPCValue Ww_rtpc_mxSlide 100");
         Assert.True(Save.GetData("options_screenshake", true));
         Assert.True(Save.GetData("options_gdpr_asked", false));
 
@@ -406,8 +390,7 @@ public class JobTests
         Assert.True(Save.GetData("options_screenshake", true));
 
         string report = game.Run("tap SettingsButton", "wait 1", "tap BugReportButton", "wait 1", "show", "tap AcceptButton");
-        Assert.Contains("PopupHeader: Bug Report", report);
-        Assert.Contains("OpenURL: https://feedback.example/bug-report", report);
+        Shows(report, "PopupHeader: Bug Report", "OpenURL: https://feedback.example/bug-report");
     }
 
     [Fact]
@@ -423,7 +406,7 @@ public class JobTests
         Assert.DoesNotContain("CREDITS_ACHIEVEMENT", scrolling);
 
         string end = game.Run("wait 10");
-        Assert.Single(Regex.Matches(end, "PlayGames: ReportProgress YOUR_CREDITS_ACHIEVEMENT_ID 100"));
+        Assert.Equal(1, Count(end, "PlayGames: ReportProgress YOUR_CREDITS_ACHIEVEMENT_ID 100"));
         game.Run("tap CreditsExitButton", "wait 1", "tap CreditsButton", "wait 0.1");
         Assert.True(content.anchoredPosition.y < 100, "the credits didn't start over");
     }
@@ -433,14 +416,11 @@ public class JobTests
     {
         using var game = new Session(Veteran());
         string first = game.Run("wait 2", "tap HowToPlayButton", "wait 1", "tap TutorialBackButton", "show");
-        Assert.Contains("ui Tutorial", first);
-        Assert.Contains("HeaderText: How to Play", first);
-        Assert.Contains("TutorialText: Touch and hold anywhere to place the reticle.", first);
-        Assert.Contains("TutorialImage: TutorialPage1", first);
+        Shows(first, "ui Tutorial", "HeaderText: How to Play", "TutorialText: Touch and hold anywhere to place the reticle.",
+            "TutorialImage: TutorialPage1");
 
         string second = game.Run("tap TutorialNextButton", "show");
-        Assert.Contains("TutorialText: Push the falling ice away", second);
-        Assert.Contains("TutorialImage: TutorialPage2", second);
+        Shows(second, "TutorialText: Push the falling ice away", "TutorialImage: TutorialPage2");
         Assert.Contains("TutorialImage: TutorialPage1", game.Run("tap TutorialBackButton", "show"));
         Assert.Contains("TutorialImage: TutorialPage4", game.Run("tap TutorialNextButton", "tap TutorialNextButton", "tap TutorialNextButton", "show"));
         Assert.Contains("ui Title", game.Run("tap TutorialNextButton", "wait 1", "show"));
@@ -462,12 +442,11 @@ public class JobTests
         using (var game = new Session(Veteran(), development: true))
         {
             string title = game.Run("wait 2", "key M", "key S", "key D", "wait 0.1", "show");
-            Assert.Contains("CheatsText: Available cheats: / [BackQuote] ToggleCheatsList / [Q] Jump100", title);
-            Assert.Contains("GemsText: 10", title);
+            Shows(title, "CheatsText: Available cheats: / [BackQuote] ToggleCheatsList / [Q] Jump100", "GemsText: 10");
             Assert.DoesNotContain("CheatsText", game.Run("key BackQuote", "wait 0.1", "show"));
 
             string run = game.Run("tap PlayButton", "wait 2", "show");
-            Assert.Equal(4, Regex.Matches(run, "HeartIcon\\(Clone\\): HeartFull").Count);
+            Assert.Equal(4, Count(run, "HeartIcon(Clone): HeartFull"));
             Assert.InRange(Meters(run), 100, 110);
             game.Run("key E", "wait 0.1");
             Assert.Equal(Difficulty.Hard, Singleton<ProgressionManager>.Instance.Difficulty);
@@ -504,8 +483,7 @@ public class JobTests
             Assert.Contains(gems, title);
             Assert.Equal(1, Singleton<UpgradeManager>.Instance.GetUpgradeStage("gem chance up"));
             string settings = game.Run("tap SettingsButton", "wait 1", "show");
-            Assert.Contains("MusicTip: Music off", settings);
-            Assert.Contains("ScreenshakeTip: Screen shake off", settings);
+            Shows(settings, "MusicTip: Music off", "ScreenshakeTip: Screen shake off");
         }
         finally { game.Dispose(); }
     }
@@ -536,8 +514,7 @@ public class JobTests
         Session.Find<ShakeButtonController>().Toggle();
         Session.Find<VibrateButtonController>().Toggle();
         string toggled = game.Run("show");
-        Assert.Contains("ScreenshakeIcon: ScreenshakeOff", toggled);
-        Assert.Contains("VibrateIcon: VibrateOff", toggled);
+        Shows(toggled, "ScreenshakeIcon: ScreenshakeOff", "VibrateIcon: VibrateOff");
         Assert.Contains("options_screenshake=False", SaveFile(game));
         Assert.Contains("options_vibrate=False", SaveFile(game));
 

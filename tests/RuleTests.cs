@@ -575,6 +575,21 @@ public class BattleRuleTests
         BattleManager.Maneuver only = Assert.Single(fallback);
         Assert.Equal((null, NemesisTrigger.Blizzard), (only.Cluster, only.NemesisTrigger));
     }
+
+    [Fact]
+    public void Shots_InFlightWhenARunResets_GoBackToThePoolWithoutLeavingTheirHazard()
+    {
+        using Session game = RuleSupport.InRun();
+        NemesisController boss = RuleSupport.Field<GameObject>(Singleton<BattleManager>.Instance, "nemesisPrefab").GetComponent<NemesisController>();
+        GameObject hazard = RuleSupport.Field<GameObject>(boss, "nemesisHazard");
+        Transform parent = Singleton<SpawnerManager>.Instance.transform;
+        GameObject shot = Singleton<PoolManager>.Instance.Instantiate(RuleSupport.Field<GameObject>(boss, "blastShot"), Vector3.zero, Quaternion.identity, parent);
+        shot.GetComponent<BlastControllerShot>().PrepareSpawn(hazard, Vector3.zero, Quaternion.identity, parent);
+        EventsManager.TriggerEvent("reset");
+        Assert.False(shot.activeSelf);
+        game.Run("wait 2");
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<HazardController>(), h => h.name.StartsWith(hazard.name));
+    }
 }
 
 public class TimeAndHintRuleTests
