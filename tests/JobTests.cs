@@ -13,16 +13,6 @@ using Xunit;
 /// </summary>
 public class JobTests
 {
-    // A save folder of a returning player: consent answered, the playable tutorial's hints seen; plus extra lines.
-    static string Veteran(params string[] lines)
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        File.WriteAllLines(Path.Combine(dir, "save.txt"), new[] { "options_gdpr_asked=True" }
-            .Concat(new[] { "reticle", "hazard", "heart", "currency", "bomb" }.Select(k => "tutorial_tutorial_" + k + "=True")).Concat(lines));
-        return dir;
-    }
-
     // A finger at a world point (the camera shows x -5.625..5.625, y -10..10 on 1080 x 1920 pixels).
     static string Touch(Vector3 p) => string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0}",
         (p.x / 5.625f + 1) / 2 * 1080, (p.y / 10 + 1) / 2 * 1920);
@@ -127,7 +117,7 @@ public class JobTests
     [Fact]
     public void StartRun_TransitionThenHeartsMetersPayloadAndHeadStartBackground()
     {
-        using var game = new Session(Veteran("upgrade_head start=2"));
+        using var game = new Session(RuleSupport.Veteran("upgrade_head start=2"));
         Assert.DoesNotContain("Payload at", game.Run("wait 2", "show"));
         string covering = game.Run("tap PlayButton", "wait 0.2", "show");
         Shows(covering, "ui Title", "TransitionCover: Cover");
@@ -146,7 +136,7 @@ public class JobTests
     [Fact]
     public void Travel_MetersRiseClustersSpawnAndScrollAndGemsRoll()
     {
-        using var game = new Session(Veteran("upgrade_gem chance up=3", "upgrade_health up=3"));
+        using var game = new Session(RuleSupport.Veteran("upgrade_gem chance up=3", "upgrade_health up=3"));
         string first = game.Run("wait 2", "tap PlayButton", "wait 2", "show");
         // The first cluster, untouched, scrolls down at the travel speed.
         Transform hazard = Live<HazardController>().transform;
@@ -166,7 +156,7 @@ public class JobTests
     [Fact]
     public void Reticle_GrowsWhereTouchedPushesAndKnocksIceFallingAndShrinksOnRelease()
     {
-        using var game = new Session(Veteran());
+        using var game = new Session(RuleSupport.Veteran());
         game.Run("wait 2", "tap PlayButton", "wait 1.5");
         Until(game, () => Live<HazardControllerDefault>(h => h.transform.position.y < 4) != null, 10, "no ice came");
         HazardControllerDefault ice = Live<HazardControllerDefault>(h => h.transform.position.y < 4);
@@ -189,7 +179,7 @@ public class JobTests
     [Fact]
     public void Hits_IceHurtsHeartHealsGemPays()
     {
-        using var game = new Session(Veteran("upgrade_heart chance up=3", "upgrade_gem chance up=3", "upgrade_health up=3"));
+        using var game = new Session(RuleSupport.Veteran("upgrade_heart chance up=3", "upgrade_gem chance up=3", "upgrade_health up=3"));
         game.Run("wait 2", "tap PlayButton", "wait 1.5");
         Health health = Singleton<PayloadController>.Instance.Health;
         string hurt = Until(game, () => health.Current < 6, 10, "the ice missed") + game.Run("wait 0.1", "show");
@@ -254,7 +244,7 @@ public class JobTests
     [Fact]
     public void Boss_ComesAt100mActsShootsAndMeltsThenTravelGoesOnHarder()
     {
-        using var game = new Session(Veteran("upgrade_health up=3"));
+        using var game = new Session(RuleSupport.Veteran("upgrade_health up=3"));
         game.Run("wait 2", "tap PlayButton", "wait 1.5");
         Transform cloud = Live<MeshRenderer>(r => r.name == "CloudLeft").transform;
         Scrollbar progress = Session.Find<Scrollbar>();
@@ -286,7 +276,7 @@ public class JobTests
     [Fact]
     public void Pause_FreezesTheRunUntilResumeHelpReturnsAndHomeEndsIt()
     {
-        using var game = new Session(Veteran());
+        using var game = new Session(RuleSupport.Veteran());
         string paused = game.Run("wait 2", "tap PlayButton", "wait 3", "tap PauseButton", "wait 0.5", "show");
         Shows(paused, "run Travel, ui Pause", "HeaderText: Paused", "PostEvent ww_pause");
         Assert.Equal(0, Time.timeScale);
@@ -307,7 +297,7 @@ public class JobTests
     [Fact]
     public void Death_OffersARevivePastTheMarkGiveUpScoresAndAnAdRevivesOnce()
     {
-        using var game = new Session(Veteran());
+        using var game = new Session(RuleSupport.Veteran());
         // The player guards the payload until the boss comes at 100 m, then lets it die.
         Func<string> dieAtTheBoss = () => game.Run("tap PlayButton", "wait 1.5") + Until(game, () => StateManager.StateRun == StateRun.Battle, 30, "no boss came", guard: true)
             + Until(game, () => StateManager.StateUI != StateUI.Run, 60, "the payload didn't die") + game.Run("wait 1.5", "show");
@@ -333,7 +323,7 @@ public class JobTests
     [Fact]
     public void Shop_BadgeBrowseBuyWithGemsNubsAndTheUpgradeApplies()
     {
-        using var game = new Session(Veteran("stats_currency=60"));
+        using var game = new Session(RuleSupport.Veteran("stats_currency=60"));
         string title = game.Run("wait 2", "show");
         Shows(title, "ShopButton: ShopNew", "ShopBulbText: 3 NEW!");
 
@@ -361,7 +351,7 @@ public class JobTests
     [Fact]
     public void Settings_TogglesVersionDeleteByCountdownAndPopupsAndBugReport()
     {
-        using var game = new Session(Veteran("stats_currency=70"));
+        using var game = new Session(RuleSupport.Veteran("stats_currency=70"));
         string settings = game.Run("wait 2", "tap SettingsButton", "wait 1", "tap MusicButton", "tap EffectsButton", "tap VibrateButton", "tap ScreenshakeButton", "show");
         Assert.Contains("VersionText: v1.0", settings);
         foreach (string tip in new[] { "Music off", "Effects off", "Vibration off", "Screen shake off" }) Assert.Contains("Tip: " + tip, settings);
@@ -396,7 +386,7 @@ public class JobTests
     [Fact]
     public void Credits_FormattedTextScrollsAndItsEndGivesTheAchievementOnce()
     {
-        using var game = new Session(Veteran());
+        using var game = new Session(RuleSupport.Veteran());
         string credits = game.Run("wait 2", "tap CreditsButton", "wait 1", "show");
         Assert.Contains("CreditsText: <b>Credits</b> /  / <b>Design</b> / The design team", credits);
         RectTransform content = Live<RectTransform>(r => r.name == "CreditsContent");
@@ -414,7 +404,7 @@ public class JobTests
     [Fact]
     public void TutorialPages_NextAndBackPageThroughThenTitle()
     {
-        using var game = new Session(Veteran());
+        using var game = new Session(RuleSupport.Veteran());
         string first = game.Run("wait 2", "tap HowToPlayButton", "wait 1", "tap TutorialBackButton", "show");
         Shows(first, "ui Tutorial", "HeaderText: How to Play", "TutorialText: Touch and hold anywhere to place the reticle.",
             "TutorialImage: TutorialPage1");
@@ -430,7 +420,7 @@ public class JobTests
     public void Social_SignsInAndShowsLeaderboardsAndAchievements()
     {
         // The reports themselves come with their jobs: distance on death (Death), kills (Boss), credits (Credits).
-        using var game = new Session(Veteran());
+        using var game = new Session(RuleSupport.Veteran());
         Assert.Contains("PlayGames: signed in", game.Run("wait 2"));
         Assert.Contains("PlayGames: ShowLeaderboardUI", game.Run("tap LeaderboardsButton"));
         Assert.Contains("PlayGames: ShowAchievementsUI", game.Run("tap AchievementsButton"));
@@ -439,7 +429,7 @@ public class JobTests
     [Fact]
     public void DevelopmentCheats_WorkOnlyInADevelopmentBuild()
     {
-        using (var game = new Session(Veteran(), development: true))
+        using (var game = new Session(RuleSupport.Veteran(), development: true))
         {
             string title = game.Run("wait 2", "key M", "key S", "key D", "wait 0.1", "show");
             Shows(title, "CheatsText: Available cheats: / [BackQuote] ToggleCheatsList / [Q] Jump100", "GemsText: 10");
@@ -454,7 +444,7 @@ public class JobTests
             Assert.Equal(StateRun.Battle, StateManager.StateRun);
             Assert.Equal(int.MaxValue, Singleton<PayloadController>.Instance.Health.Current);
         }
-        using (var game = new Session(Veteran()))
+        using (var game = new Session(RuleSupport.Veteran()))
         {
             string title = game.Run("wait 2", "key M", "key S", "wait 0.1", "show");
             Assert.DoesNotContain("CheatsText", title);
@@ -466,7 +456,7 @@ public class JobTests
     [Fact]
     public void Save_CurrencyHighScoreOptionsAndUpgradesPersistAcrossARestart()
     {
-        var game = new Session(Veteran("stats_currency=60"));
+        var game = new Session(RuleSupport.Veteran("stats_currency=60"));
         try
         {
             game.Run("wait 2", "tap ShopButton", "wait 1", "tap ShopBackButton", "tap ShopBackButton", "tap UpgradeButton", "tap ShopExitButton", "wait 1",
@@ -491,7 +481,7 @@ public class JobTests
     [Fact]
     public void PublicCalls_AdRewardPopupsCreditsPauseAndOneTapToggles()
     {
-        using var game = new Session(Veteran("upgrade_gem multiplier=1"));
+        using var game = new Session(RuleSupport.Veteran("upgrade_gem multiplier=1"));
         game.Run("wait 2");
         int[] rewards = Enumerable.Range(0, 20).Select(_ => Singleton<BankManager>.Instance.GetAdReward()).ToArray();
         Assert.All(rewards, r => Assert.True(r % 2 == 0 && r >= 10 && r <= 20, "reward " + r));

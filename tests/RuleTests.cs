@@ -24,9 +24,12 @@ static class RuleSupport
     static readonly string[] seen = { "options_gdpr_asked=True", "tutorial_tutorial_reticle=True", "tutorial_tutorial_hazard=True",
         "tutorial_tutorial_heart=True", "tutorial_tutorial_currency=True", "tutorial_tutorial_bomb=True" };
 
+    /// <summary>The save folder of a returning player, plus these lines.</summary>
+    public static string Veteran(params string[] lines) => Save(seen.Concat(lines).ToArray());
+
     public static Session AtTitle(params string[] save)
     {
-        var game = new Session(Save(seen.Concat(save).ToArray()));
+        var game = new Session(Veteran(save));
         game.Run("wait 3");
         return game;
     }

@@ -23,10 +23,7 @@ namespace DG.Tweening
                 return f => target.anchoredPosition = new Vector2(Lerp(a.x, endValue.x, f), Lerp(a.y, endValue.y, f));
             });
 
-        public static Tweener DOColor(this Image target, Color endValue, float duration) =>
-            To(target, duration, () => { var a = target.color; return f => target.color = Lerp(a, endValue, f); });
-
-        public static Tweener DOColor(this Text target, Color endValue, float duration) =>
+        public static Tweener DOColor(this Graphic target, Color endValue, float duration) =>
             To(target, duration, () => { var a = target.color; return f => target.color = Lerp(a, endValue, f); });
 
         public static Tweener DOFade(this Image target, float endValue, float duration) =>
