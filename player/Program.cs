@@ -1,5 +1,5 @@
 // The player: builds the game's scenes, runs frames and feeds them the commands typed on standard input
-// (see PLAYER.md for the commands).
+// (see README.md for the commands).
 using System;
 using System.Globalization;
 using System.IO;

@@ -278,7 +278,7 @@ public static partial class Scenes
         Set(m.Transition, "time", 0.4f, "ease", Ease.InOutSine, "cover", m.Cover);
         Set(m.Hearts, "heartsPerRow", 5, "parent", m.HeartsParent.gameObject, "heart", p.HeartIcon, "heartFull", Spr("HeartFull"), "heartEmpty", Spr("HeartEmpty"));
         Set(m.Analytics, "privacyPolicyPrompt", DataText("PrivacyPolicyPrompt.txt"), "privacyPolicyLink", "https://privacy.example/policy",
-            "gdprTextFile", Data("Gdpr.txt"), "gdprDeclineRestartPrompt", DataText("GdprDeclineRestartPrompt.txt"));
+            "gdprDeclineRestartPrompt", DataText("GdprDeclineRestartPrompt.txt"));
 
         RectTransform healthBar = m.HealthBar;
         Set(m.Battle, "nemesisPrefab", p.Nemesis, "nemesisInfos", new List<NemesisInfo>

@@ -105,7 +105,7 @@ public class HazardControllerBomb : HazardController
             }
             else if (collider2D.CompareTag("Despawner"))
             {
-                // Reaching the despawner may show the bomb tip, but only from Medium difficulty
+                // Reaching the despawner may show the bomb tip, but only from Normal difficulty
                 // upward.
                 if (Singleton<ProgressionManager>.Instance.Difficulty >= Difficulty.Normal)
                 {

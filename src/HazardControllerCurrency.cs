@@ -43,7 +43,7 @@ public class HazardControllerCurrency : HazardController
             }
             else if (collider2D.CompareTag("Despawner"))
             {
-                // A gem that leaves the screen may show the currency tip from Medium difficulty
+                // A gem that leaves the screen may show the currency tip from Normal difficulty
                 // upward.
                 if (Singleton<ProgressionManager>.Instance.Difficulty >= Difficulty.Normal)
                 {

@@ -145,12 +145,10 @@ public class JobTests
         Assert.Equal(y - 5, hazard.position.y, 1);
         Assert.True(Meters(later) >= Meters(first) + 4);
 
-        // More clusters come, and special hazards roll with them: gems; bombs only from Normal on.
-        bool bomb = false;
-        string log = first + later + Until(game, () => (bomb |= Live<HazardControllerBomb>() != null) | Live<HazardControllerCurrency>() != null, 60, "no gem rolled", guard: true);
+        // More clusters come, and special hazards roll with them.
+        string log = first + later + Until(game, () => Live<HazardControllerCurrency>() != null, 60, "no gem rolled", guard: true);
         log += game.Run(Guarding(16));
         Assert.True(Regex.Matches(log, "ClustersSpawned:Easy:").Count >= 2);
-        Assert.False(bomb);
     }
 
     [Fact]

@@ -8,127 +8,115 @@ using System.Globalization;
 using System.Text;
 using UnityEngine;
 
-public enum AKRESULT { AK_NotImplemented = 0, AK_Success = 1, AK_Fail = 2 }
+public enum AKRESULT { AK_Success = 1 }
 
 public enum AkCallbackType { AK_EndOfEvent = 1 }
 
 public enum AkActionOnEventType { AkActionOnEventType_Stop = 0, AkActionOnEventType_Pause = 1, AkActionOnEventType_Resume = 2 }
 
-public enum AkCurveInterpolation { AkCurveInterpolation_Log3 = 0, AkCurveInterpolation_Sine = 1 }
+public enum AkCurveInterpolation { AkCurveInterpolation_Sine = 1 }
 
 public class AkCallbackInfo { }
 
 public static class AkCallbackManager
 {
-    public delegate void EventCallback(object in_cookie, AkCallbackType in_type, AkCallbackInfo in_info);
+    public delegate void EventCallback(object cookie, AkCallbackType type, AkCallbackInfo info);
 }
 
 public static class AkSoundEngine
 {
     public const int AK_DEFAULT_POOL_ID = -1;
 
-    public class PlayingEvent
+    class PlayingEvent
     {
         public string Name;
         public GameObject GameObject;
-        public bool Paused;
-        internal AkCallbackManager.EventCallback Callback;
-        internal object Cookie;
+        public AkCallbackManager.EventCallback Callback;
+        public object Cookie;
     }
 
     public static readonly List<string> Posted = new List<string>();              // every event posted, in order
-    public static readonly List<PlayingEvent> Playing = new List<PlayingEvent>();  // posted and not yet ended
     public static readonly List<string> Actions = new List<string>();             // e.g. "Stop sfx_ret_col_bossLaser"
     public static readonly Dictionary<string, float> RTPCs = new Dictionary<string, float>();
     public static readonly Dictionary<string, string> States = new Dictionary<string, string>();
-    public static readonly List<string> Banks = new List<string>();
+    static readonly List<PlayingEvent> playing = new List<PlayingEvent>();         // posted and not yet ended
     static readonly Dictionary<uint, string> names = new Dictionary<uint, string>();
 
     static AkSoundEngine()
     {
-        Engine.Resetting += () =>
-        {
-            Posted.Clear(); Playing.Clear(); Actions.Clear(); RTPCs.Clear(); States.Clear(); Banks.Clear();
-        };
+        Engine.Resetting += () => { Posted.Clear(); playing.Clear(); Actions.Clear(); RTPCs.Clear(); States.Clear(); };
     }
 
     static void Log(string line) => Console.WriteLine("AkSoundEngine." + line);
 
     public static AKRESULT RenderAudio() => AKRESULT.AK_Success;
 
-    public static AKRESULT LoadBank(string in_pszString, int in_memPoolId, out uint out_bankID)
+    public static AKRESULT LoadBank(string name, int memoryPool, out uint bankID)
     {
-        out_bankID = GetIDFromString(in_pszString);
-        Banks.Add(in_pszString);
-        Log("LoadBank " + in_pszString);
+        bankID = GetIDFromString(name);
+        Log("LoadBank " + name);
         return AKRESULT.AK_Success;
     }
 
-    public static AKRESULT UnloadBank(string in_pszString, IntPtr in_pInMemoryBankPtr)
+    public static AKRESULT UnloadBank(string name, IntPtr memory)
     {
-        Banks.Remove(in_pszString);
-        Log("UnloadBank " + in_pszString);
+        Log("UnloadBank " + name);
         return AKRESULT.AK_Success;
     }
 
-    public static uint PostEvent(string in_pszEventName, GameObject in_gameObjectID, uint in_uFlags,
-        AkCallbackManager.EventCallback in_pfnCallback, object in_pCookie)
+    public static uint PostEvent(string name, GameObject gameObject, uint flags, AkCallbackManager.EventCallback callback, object cookie)
     {
-        Posted.Add(in_pszEventName);
-        Log("PostEvent " + in_pszEventName);
-        var e = new PlayingEvent { Name = in_pszEventName, GameObject = in_gameObjectID, Cookie = in_pCookie };
-        if ((in_uFlags & (uint)AkCallbackType.AK_EndOfEvent) != 0) e.Callback = in_pfnCallback;
-        Playing.Add(e);
-        if (!in_pszEventName.StartsWith("mx_")) StandIns.Runner.Later(60, () => End(e));
+        Posted.Add(name);
+        Log("PostEvent " + name);
+        var e = new PlayingEvent { Name = name, GameObject = gameObject, Cookie = cookie };
+        if ((flags & (uint)AkCallbackType.AK_EndOfEvent) != 0) e.Callback = callback;
+        playing.Add(e);
+        if (!name.StartsWith("mx_")) StandIns.Runner.Later(60, () => End(e));
         return (uint)Posted.Count;
     }
 
     static void End(PlayingEvent e)
     {
-        if (Playing.Remove(e)) e.Callback?.Invoke(e.Cookie, AkCallbackType.AK_EndOfEvent, new AkCallbackInfo());
+        if (playing.Remove(e)) e.Callback?.Invoke(e.Cookie, AkCallbackType.AK_EndOfEvent, new AkCallbackInfo());
     }
 
-    public static AKRESULT ExecuteActionOnEvent(string in_pszEventName, AkActionOnEventType in_ActionType,
-        GameObject in_gameObjectID, int in_uTransitionDuration, AkCurveInterpolation in_eFadeCurve)
+    // Stop ends the event on the next frame; pause and resume are only logged.
+    public static AKRESULT ExecuteActionOnEvent(string name, AkActionOnEventType action, GameObject gameObject, int fadeMilliseconds, AkCurveInterpolation curve)
     {
-        string action = in_ActionType.ToString().Substring("AkActionOnEventType_".Length);
-        Actions.Add(action + " " + in_pszEventName);
-        Log("ExecuteActionOnEvent " + action + " " + in_pszEventName);
-        foreach (var e in Playing.FindAll(p => p.Name == in_pszEventName && ReferenceEquals(p.GameObject, in_gameObjectID)))
-        {
-            if (in_ActionType == AkActionOnEventType.AkActionOnEventType_Stop) StandIns.Runner.Later(1, () => End(e));
-            else e.Paused = in_ActionType == AkActionOnEventType.AkActionOnEventType_Pause;
-        }
+        string verb = action.ToString().Substring("AkActionOnEventType_".Length);
+        Actions.Add(verb + " " + name);
+        Log("ExecuteActionOnEvent " + verb + " " + name);
+        if (action == AkActionOnEventType.AkActionOnEventType_Stop)
+            foreach (var e in playing.FindAll(p => p.Name == name && ReferenceEquals(p.GameObject, gameObject)))
+                StandIns.Runner.Later(1, () => End(e));
         return AKRESULT.AK_Success;
     }
 
-    public static AKRESULT ExecuteActionOnEvent(uint in_eventID, AkActionOnEventType in_ActionType,
-        GameObject in_gameObjectID, int in_uTransitionDuration, AkCurveInterpolation in_eFadeCurve) =>
-        ExecuteActionOnEvent(names.TryGetValue(in_eventID, out var name) ? name : in_eventID.ToString(),
-            in_ActionType, in_gameObjectID, in_uTransitionDuration, in_eFadeCurve);
+    public static AKRESULT ExecuteActionOnEvent(uint id, AkActionOnEventType action, GameObject gameObject, int fadeMilliseconds, AkCurveInterpolation curve) =>
+        ExecuteActionOnEvent(names.TryGetValue(id, out var name) ? name : id.ToString(), action, gameObject, fadeMilliseconds, curve);
 
     // 32-bit FNV-1 hash of the lower-case name.
-    public static uint GetIDFromString(string in_pszString)
+    public static uint GetIDFromString(string name)
     {
         uint h = 2166136261;
-        foreach (byte b in Encoding.UTF8.GetBytes(in_pszString.ToLowerInvariant())) h = (h * 16777619) ^ b;
-        names[h] = in_pszString;
+        foreach (byte b in Encoding.UTF8.GetBytes(name.ToLowerInvariant())) h = (h * 16777619) ^ b;
+        names[h] = name;
         return h;
     }
 
     // Every value is kept; a line is logged when the value enters a new band of 10 (the intensity is set each frame).
-    public static AKRESULT SetRTPCValue(string in_pszRtpcName, float in_value)
+    public static AKRESULT SetRTPCValue(string name, float value)
     {
-        if (!RTPCs.TryGetValue(in_pszRtpcName, out var old) || Math.Floor(old / 10) != Math.Floor(in_value / 10))
-            Log("SetRTPCValue " + in_pszRtpcName + " " + in_value.ToString("0.##", CultureInfo.InvariantCulture));
-        RTPCs[in_pszRtpcName] = in_value;
+        if (!RTPCs.TryGetValue(name, out var old) || Math.Floor(old / 10) != Math.Floor(value / 10))
+            Log("SetRTPCValue " + name + " " + value.ToString("0.##", CultureInfo.InvariantCulture));
+        RTPCs[name] = value;
         return AKRESULT.AK_Success;
     }
 
-    public static AKRESULT SetState(string in_pszStateGroup, string in_pszState)
+    public static AKRESULT SetState(string group, string state)
     {
-        States[in_pszStateGroup] = in_pszState;
-        Log("SetState " + in_pszStateGroup + " " + in_pszState);
+        States[group] = state;
+        Log("SetState " + group + " " + state);
         return AKRESULT.AK_Success;
     }
 }

@@ -9,15 +9,10 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum UpdateType { Normal, Late, Fixed, Manual }
+    public enum UpdateType { Normal }
 
-    public enum Ease
-    {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo,
-        InCirc, OutCirc, InOutCirc, InElastic, OutElastic, InOutElastic, InBack, OutBack, InOutBack,
-        InBounce, OutBounce, InOutBounce
-    }
+    // The eases the game sets, and OutQuad, a tween's ease when none is set (Unset).
+    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, OutQuad, OutCubic, OutBack }
 
     public static class DOTween
     {
@@ -163,52 +158,17 @@ namespace DG.Tweening
     {
         internal static float Evaluate(Ease e, float t)
         {
-            const float c1 = 1.70158f, c2 = c1 * 1.525f, c3 = c1 + 1f, pi = MathF.PI;
+            const float c1 = 1.70158f, c3 = c1 + 1f, pi = MathF.PI;
             switch (e)
             {
-                case Ease.Unset: return Evaluate(Ease.OutQuad, t);
                 case Ease.Linear: return t;
                 case Ease.InSine: return 1 - MathF.Cos(t * pi / 2);
                 case Ease.OutSine: return MathF.Sin(t * pi / 2);
                 case Ease.InOutSine: return -(MathF.Cos(pi * t) - 1) / 2;
-                case Ease.InExpo: return t == 0 ? 0 : MathF.Pow(2, 10 * t - 10);
-                case Ease.OutExpo: return 1 - MathF.Pow(2, -10 * t);
-                case Ease.InOutExpo: return t == 0 ? 0 : t < .5f ? MathF.Pow(2, 20 * t - 10) / 2 : (2 - MathF.Pow(2, -20 * t + 10)) / 2;
-                case Ease.InCirc: return 1 - MathF.Sqrt(1 - t * t);
-                case Ease.OutCirc: return MathF.Sqrt(1 - (t - 1) * (t - 1));
-                case Ease.InOutCirc: return t < .5f ? (1 - MathF.Sqrt(1 - 4 * t * t)) / 2 : (MathF.Sqrt(1 - (2 - 2 * t) * (2 - 2 * t)) + 1) / 2;
-                case Ease.InElastic: return t == 0 ? 0 : -MathF.Pow(2, 10 * t - 10) * MathF.Sin((t * 10 - 10.75f) * 2 * pi / 3);
-                case Ease.OutElastic: return t == 0 ? 0 : MathF.Pow(2, -10 * t) * MathF.Sin((t * 10 - .75f) * 2 * pi / 3) + 1;
-                case Ease.InOutElastic:
-                    float s = MathF.Sin((20 * t - 11.125f) * 2 * pi / 4.5f);
-                    return t == 0 ? 0 : t < .5f ? -MathF.Pow(2, 20 * t - 10) * s / 2 : MathF.Pow(2, -20 * t + 10) * s / 2 + 1;
-                case Ease.InBack: return c3 * t * t * t - c1 * t * t;
+                case Ease.OutCubic: return 1 - MathF.Pow(1 - t, 3);
                 case Ease.OutBack: return 1 + c3 * MathF.Pow(t - 1, 3) + c1 * MathF.Pow(t - 1, 2);
-                case Ease.InOutBack:
-                    return t < .5f ? 4 * t * t * ((c2 + 1) * 2 * t - c2) / 2
-                        : ((2 * t - 2) * (2 * t - 2) * ((c2 + 1) * (2 * t - 2) + c2) + 2) / 2;
-                case Ease.InBounce: return 1 - Bounce(1 - t);
-                case Ease.OutBounce: return Bounce(t);
-                case Ease.InOutBounce: return t < .5f ? (1 - Bounce(1 - 2 * t)) / 2 : (1 + Bounce(2 * t - 1)) / 2;
+                default: return 1 - (1 - t) * (1 - t);
             }
-            // Power curves, in threes from InQuad: In, Out, InOut with power 2 (Quad) to 5 (Quint).
-            int k = e - Ease.InQuad;
-            float n = k / 3 + 2;
-            switch (k % 3)
-            {
-                case 0: return MathF.Pow(t, n);
-                case 1: return 1 - MathF.Pow(1 - t, n);
-                default: return t < .5f ? MathF.Pow(2, n - 1) * MathF.Pow(t, n) : 1 - MathF.Pow(2 - 2 * t, n) / 2;
-            }
-        }
-
-        static float Bounce(float t)
-        {
-            const float n = 7.5625f, d = 2.75f;
-            if (t < 1 / d) return n * t * t;
-            if (t < 2 / d) return n * (t -= 1.5f / d) * t + .75f;
-            if (t < 2.5f / d) return n * (t -= 2.25f / d) * t + .9375f;
-            return n * (t -= 2.625f / d) * t + .984375f;
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the GameAnalytics service (GameAnalyticsSDK): plain replacement that sends nothing.
-// Events are logged and kept once initialized; remote (command center) values come from the
+// Events are logged once initialized; remote (command center) values come from the
 // environment variable GA_COMMAND_CENTER, e.g. "ab_tutorial=short;ab_ratingUntil=5", read at
 // Initialize, and OnCommandCenterUpdatedEvent fires on the next frame.
 using System;
@@ -8,19 +8,18 @@ using UnityEngine;
 
 namespace GameAnalyticsSDK
 {
-    public enum GAProgressionStatus { Undefined = 0, Start = 1, Complete = 2, Fail = 3 }
+    public enum GAProgressionStatus { Start = 1, Fail = 3 }
 
     public static class GameAnalytics
     {
         public static event Action OnCommandCenterUpdatedEvent;
 
         public static bool Initialized;
-        public static readonly List<string> Events = new List<string>();   // e.g. "design Ad:Revive"
         static readonly Dictionary<string, string> values = new Dictionary<string, string>();
 
         static GameAnalytics()
         {
-            Engine.Resetting += () => { Initialized = false; Events.Clear(); values.Clear(); OnCommandCenterUpdatedEvent = null; };
+            Engine.Resetting += () => { Initialized = false; values.Clear(); OnCommandCenterUpdatedEvent = null; };
         }
 
         public static void Initialize()
@@ -59,7 +58,6 @@ namespace GameAnalyticsSDK
         // Events before Initialize are dropped, as the service drops them.
         static void Send(string evt)
         {
-            if (Initialized) Events.Add(evt);
             Console.WriteLine("GameAnalytics: " + (Initialized ? "" : "dropped, not initialized: ") + evt);
         }
     }

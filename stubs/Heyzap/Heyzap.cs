@@ -28,9 +28,8 @@ namespace Heyzap
 
         static AdDisplayListener listener;
         static bool available;
-        public static int Shown;    // ads shown so far
 
-        static HZIncentivizedAd() { Engine.Resetting += () => { listener = null; available = false; Shown = 0; }; }
+        static HZIncentivizedAd() { Engine.Resetting += () => { listener = null; available = false; }; }
 
         public static void Fetch()
         {
@@ -45,7 +44,6 @@ namespace Heyzap
         {
             if (!available) { Report("failed", 1); return; }
             available = false;
-            Shown++;
             Report("show", 1);
             Report("hide", 2);
         }

@@ -59,7 +59,6 @@ namespace UnityEngine.SceneManagement
     {
         internal readonly SceneRec rec;
         internal Scene(SceneRec rec) { this.rec = rec; }
-        public string name => rec?.name;
     }
 
     // Scenes are the builders registered with Engine.RegisterScene; an operation completes on the next frame.
@@ -84,8 +83,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal List<Delegate> calls = new List<Delegate>();
-
-        public void RemoveAllListeners() => calls.Clear();
 
         // For a copy made by Instantiate: listeners on components of the original point at the copy's.
         internal UnityEventBase CloneFor(Dictionary<Object, Object> map)
