@@ -244,24 +244,24 @@ public class ProgressionRuleTests
     {
         using Session game = RuleSupport.InRun();
         ProgressionManager progression = RuleSupport.Progression;
-        progression.meters = 99.9f;
-        RuleSupport.Frames(1);
-        Assert.Equal(StateRun.Travel, StateManager.StateRun);
-        progression.meters = 130.5f;
-        RuleSupport.Frames(1);
-        Assert.Equal(StateRun.Battle, StateManager.StateRun);
+        // Still travelling at `before` meters, in battle at `at`.
+        void BattleBetween(float before, float at)
+        {
+            progression.meters = before;
+            RuleSupport.Frames(1);
+            Assert.Equal(StateRun.Travel, StateManager.StateRun);
+            progression.meters = at;
+            RuleSupport.Frames(1);
+            Assert.Equal(StateRun.Battle, StateManager.StateRun);
+        }
+        BattleBetween(99.9f, 130.5f);
         float meters = progression.meters;
         RuleSupport.Frames(30);
         Assert.Equal(meters, progression.meters);
 
         Singleton<BattleManager>.Instance.Defeat();
         Assert.Equal((StateRun.Travel, Difficulty.Normal, 1), (StateManager.StateRun, progression.Difficulty, Singleton<BattleManager>.Instance.nemesisDefeatCount));
-        progression.meters = 229.9f;
-        RuleSupport.Frames(1);
-        Assert.Equal(StateRun.Travel, StateManager.StateRun);
-        progression.meters = 230f;
-        RuleSupport.Frames(1);
-        Assert.Equal(StateRun.Battle, StateManager.StateRun);
+        BattleBetween(229.9f, 230f);
         Singleton<BattleManager>.Instance.Defeat();
         Assert.Equal(Difficulty.Hard, progression.Difficulty);
 
@@ -271,12 +271,7 @@ public class ProgressionRuleTests
         game.Run("wait 1.5");
         Assert.InRange(progression.meters, 100f, 110f);
         Assert.Equal((StateRun.Travel, Difficulty.Normal, 0), (StateManager.StateRun, progression.Difficulty, Singleton<BattleManager>.Instance.nemesisDefeatCount));
-        progression.meters = 199.9f;
-        RuleSupport.Frames(1);
-        Assert.Equal(StateRun.Travel, StateManager.StateRun);
-        progression.meters = 200f;
-        RuleSupport.Frames(1);
-        Assert.Equal(StateRun.Battle, StateManager.StateRun);
+        BattleBetween(199.9f, 200f);
     }
 
     [Fact]
