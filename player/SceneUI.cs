@@ -85,7 +85,7 @@ public static partial class Scenes
         RectTransform creditsContent = Ui("CreditsContent", credits);
         creditsContent.sizeDelta = new Vector2(1080, 1920);
         Set(credits.gameObject.AddComponent<CreditsManager>(), "creditsTextFile", Data("Credits.txt"),
-            "textUI", Txt(creditsContent, "CreditsText", ""), "content", creditsContent, "autoScrollSpeed", 0.1f);
+            "textUI", Txt(creditsContent, "CreditsText", ""), "content", creditsContent);
         Btn(credits, "CreditsExitButton", To(StateUI.Title), StateUI.Credits);
 
         RectTransform tutorial = Panel("TutorialPanel", false, StateUI.Tutorial);

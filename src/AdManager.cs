@@ -39,17 +39,17 @@ public class AdManager : Singleton<AdManager>
     }
 
     /// <summary>
-    /// Pauses all audio, including sounds not marked pausable, and stores the callback that Revive
-    /// runs once the ad is hidden. Only Ad.Revive shows an ad.
+    /// Stores the callback that Revive runs once the ad is hidden. Only Ad.Revive shows an ad, and
+    /// pauses all audio while it shows, including sounds not marked pausable.
     /// </summary>
     public void PlayRewardedAd(Ad type, System.Action adFinishedMethod)
     {
-        AudioManager.MasterPauseSound();
         MethodReturnForAdFinish = adFinishedMethod;
 
         switch (type)
         {
             case Ad.Revive:
+                AudioManager.MasterPauseSound();
                 handleAdOutcome = new adDelegate(Revive);
 
                 HZIncentivizedAd.Show();
@@ -62,8 +62,8 @@ public class AdManager : Singleton<AdManager>
     }
 
     /// <summary>
-    /// Called for every display state the ad reports. Only "hide" resumes sound, runs the outcome
-    /// and fetches the next ad so one is ready for the next request.
+    /// Called for every display state the ad reports. Only "hide" runs the outcome and fetches the
+    /// next ad so one is ready for the next request; an ad that failed to show gives the sound back.
     /// </summary>
     public void CheckAdState(string state, string tag)
     {
@@ -72,6 +72,10 @@ public class AdManager : Singleton<AdManager>
             AudioManager.MasterResumeSound();
             handleAdOutcome();
             HZIncentivizedAd.Fetch();
+        }
+        else if (state.Equals("failed"))
+        {
+            AudioManager.MasterResumeSound();
         }
     }
 

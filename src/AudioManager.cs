@@ -128,7 +128,11 @@ public class AudioManager
     {
         SoundHolder = new GameObject("SoundHolder");
         SoundHolder.AddComponent<Rigidbody>();
+        SoundHolder.AddComponent<SoundHolderBehaviour>();
     }
+
+    // Runs the big cluster sound's fade-out on the shared holder.
+    class SoundHolderBehaviour : MonoBehaviour { }
 
     public static void RenderAudio()
     {
@@ -245,8 +249,8 @@ public class AudioManager
         {
             AudioReference newAudio = new AudioReference(Obs_Hazard_Hit_Hazard_3, SoundHolder, true);
 			AkSoundEngine.PostEvent(Obs_Hazard_Hit_Hazard_3, SoundHolder, (uint)AkCallbackType.AK_EndOfEvent, EndofSoundCallback, newAudio);
-            // The coroutine needs a MonoBehaviour on this holder to run on. GetComponent returns
-            // null when the holder has none.
+            // The coroutine needs a MonoBehaviour on this holder to run on; the shared holder has
+            // its own.
             SoundHolder.GetComponent<MonoBehaviour>().StartCoroutine(fadeOutLargeAmmountOfObstaclesLoop(SoundHolder));
             AudioManager.allAudio.Add(newAudio);
             largePlayed = true;

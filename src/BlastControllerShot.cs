@@ -21,7 +21,7 @@ public class BlastControllerShot : BlastController
     }
 
     /// <summary>
-    /// Does nothing unless PrepareSpawn has been called since the last spawn.
+    /// Spawns nothing unless PrepareSpawn has been called since the last spawn.
     /// </summary>
     protected override void Destroy()
     {
@@ -44,8 +44,8 @@ public class BlastControllerShot : BlastController
                 AudioManager.StopSound("sfx_bos_abi_castBlizzard", 1f);
                 AudioManager.RenderAudio();
             }
-
-            Despawn();
         }
+
+        Despawn();
     }
 }

@@ -20,7 +20,7 @@ public class CreditsManager : MonoBehaviour
 
     [Header("Properties")]
     [SerializeField]
-    private float autoScrollSpeed = 50f;
+    private float autoScrollSpeed = 0.1f;
 
     [Header("Formatting")]
     [SerializeField]

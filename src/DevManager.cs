@@ -117,6 +117,9 @@ public class DevManager : Singleton<DevManager> {
 				int max = System.Enum.GetNames(typeof(Difficulty)).Length - 1;
 				ProgressionManager.Instance.Difficulty = (Difficulty)Mathf.Clamp(newDifficulty, min, max);
 				break;
+			case "BoostHealth":
+				PayloadController.Instance.Health.Current = int.MaxValue;
+				break;
 			case "StartBattle":
                 StateManager.ChangeStateRun(StateRun.Battle);
 				break;

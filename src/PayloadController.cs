@@ -47,6 +47,8 @@ public class PayloadController : Singleton<PayloadController>
         }
         else
         {
+            // A slide-in still running would carry the character back on screen.
+            transform.DOKill();
             transform.position = new Vector3(0f, -Camera.main.orthographicSize * 1.5f, 0f);
         }
     }

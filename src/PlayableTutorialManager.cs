@@ -221,8 +221,12 @@ public class PlayableTutorialManager : Singleton<PlayableTutorialManager> {
 	public void Reset () {
 		stateInfo = StateInfo.Hide;
 		timeBeforeShowInfoCurrent = 0;
-		// Doesn't restore the time scale or the raycaster, so a reset during Show leaves the game
-		// in the paused-hint setup.
+		// The time scale is restored by the TimeScaleManager's own reset; a hint being shown is
+		// cleared from the screen.
+		graphicRaycaster.enabled = false;
+		textInfoBox.text = string.Empty;
+		imageProgressBar.fillAmount = 0;
+		framesToShowInfoCurrent = 0;
 		tutorialInfoCurrent = null;
 	}
 

@@ -87,7 +87,7 @@ public class PopupManager : Singleton<PopupManager>
     /// </summary>
     public void Close(int index, bool instant)
     {
-        foreach (var popup in PopupControllers)
+        foreach (var popup in PopupControllers.ToArray())
         {
             if (popup.popupIndex == index)
             {

@@ -42,14 +42,16 @@ public class SocialManager : Singleton<SocialManager>
 
 	public void ShowLeaderBoards () 
     {
-        CheckAuth();
-        Social.ShowLeaderboardUI();
+        if (CheckAuth()) {
+            Social.ShowLeaderboardUI();
+        }
 	}
 
 	public void ShowAchivements () 
     {
-        CheckAuth();
-        Social.ShowAchievementsUI();
+        if (CheckAuth()) {
+            Social.ShowAchievementsUI();
+        }
 	}
 
 	public void UploadScore (float score, string leaderboard) 

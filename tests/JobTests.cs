@@ -237,6 +237,11 @@ public class JobTests
             Assert.DoesNotContain("Touch and hold to grow", game.Run("wait 3", "tap PlayButton", "wait 3", "show"));
         }
         finally { game.Dispose(); }
+
+        // A hint left by going home from the pause screen doesn't stay on the title.
+        using var left = new Session();
+        left.Run("wait 3", "tap DeclineButton", "tap PlayButton", "wait 3", "tap PauseButton", "tap HomeButton");
+        Assert.Matches("(?m)^InfoText: \r?$", left.Run("wait 1.5", "show"));
     }
 
     [Fact]

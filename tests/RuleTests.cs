@@ -118,6 +118,12 @@ public class AudioRuleTests
         Assert.Contains("Stop " + large, AkSoundEngine.Actions);
         Hits(5);
         Assert.Equal((smalls + 2, 2), (RuleSupport.Posted(small), RuleSupport.Posted(medium)));
+
+        // Hits posted on the shared holder (no holder given) escalate and fade the same way.
+        RuleSupport.Frames(24);
+        for (int i = 0; i < 40; i++) AudioManager.PlaySound(small);
+        RuleSupport.Frames(24);
+        Assert.Equal((2, 2), (RuleSupport.Posted(large), AkSoundEngine.Actions.Count(a => a == "Stop " + large)));
     }
 
     [Fact]
@@ -333,6 +339,22 @@ public class ProgressionRuleTests
         Assert.Equal((StateUI.Title, StateTitle.Over), (StateManager.StateUI, StateManager.StateTitle));
         Assert.Equal(450, RuleSupport.SaveData.GetData("stats_score_high", 0));
     }
+
+    [Fact]
+    public void RewardedAd_SilencesOnlyWhileAnAdShows_AFailedAdGivesTheSoundBackWithoutItsReward()
+    {
+        using Session game = RuleSupport.AtTitle();
+        bool rewarded = false;
+        Singleton<AdManager>.Instance.PlayRewardedAd(Ad.DoubleGems, () => rewarded = true);
+        AudioManager.PlaySound(AudioManager.Alpy_Scared);
+        Assert.Equal(1, RuleSupport.Posted(AudioManager.Alpy_Scared));
+
+        typeof(Heyzap.HZIncentivizedAd).GetField("available", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        Singleton<AdManager>.Instance.PlayRewardedAd(Ad.Revive, () => rewarded = true);
+        Assert.Contains("Heyzap: failed", game.Run("wait 0.5"));
+        AudioManager.PlaySound(AudioManager.Alpy_Scared);
+        Assert.Equal((2, false), (RuleSupport.Posted(AudioManager.Alpy_Scared), rewarded));
+    }
 }
 
 public class InterfaceRuleTests
@@ -372,6 +394,10 @@ public class InterfaceRuleTests
         game.Run("wait 0.5");
         Assert.Empty(Open());
         Assert.Null(Session.Find<PopupController>());
+        settings.PromptBugFeedbackReport();
+        settings.PromptBugFeedbackReport();
+        popups.Close(3, true);
+        Assert.Empty(Open());
     }
 
     [Fact]
@@ -580,6 +606,9 @@ public class BattleRuleTests
         NemesisController boss = RuleSupport.Field<GameObject>(Singleton<BattleManager>.Instance, "nemesisPrefab").GetComponent<NemesisController>();
         GameObject hazard = RuleSupport.Field<GameObject>(boss, "nemesisHazard");
         Transform parent = Singleton<SpawnerManager>.Instance.transform;
+        GameObject bare = Singleton<PoolManager>.Instance.Instantiate(RuleSupport.Field<GameObject>(boss, "blastShot"), Vector3.zero, Quaternion.identity, parent);
+        game.Run("wait 1.5");
+        Assert.False(bare.activeSelf);    // nothing prepared to follow it: it ends all the same
         GameObject shot = Singleton<PoolManager>.Instance.Instantiate(RuleSupport.Field<GameObject>(boss, "blastShot"), Vector3.zero, Quaternion.identity, parent);
         shot.GetComponent<BlastControllerShot>().PrepareSpawn(hazard, Vector3.zero, Quaternion.identity, parent);
         EventsManager.TriggerEvent("reset");
