@@ -606,10 +606,11 @@ public class BattleRuleTests
         NemesisController boss = RuleSupport.Field<GameObject>(Singleton<BattleManager>.Instance, "nemesisPrefab").GetComponent<NemesisController>();
         GameObject hazard = RuleSupport.Field<GameObject>(boss, "nemesisHazard");
         Transform parent = Singleton<SpawnerManager>.Instance.transform;
-        GameObject bare = Singleton<PoolManager>.Instance.Instantiate(RuleSupport.Field<GameObject>(boss, "blastShot"), Vector3.zero, Quaternion.identity, parent);
+        GameObject blastShot = RuleSupport.Field<GameObject>(boss, "blastShot");
+        GameObject bare = Singleton<PoolManager>.Instance.Instantiate(blastShot, Vector3.zero, Quaternion.identity, parent);
         game.Run("wait 1.5");
         Assert.False(bare.activeSelf);    // nothing prepared to follow it: it ends all the same
-        GameObject shot = Singleton<PoolManager>.Instance.Instantiate(RuleSupport.Field<GameObject>(boss, "blastShot"), Vector3.zero, Quaternion.identity, parent);
+        GameObject shot = Singleton<PoolManager>.Instance.Instantiate(blastShot, Vector3.zero, Quaternion.identity, parent);
         shot.GetComponent<BlastControllerShot>().PrepareSpawn(hazard, Vector3.zero, Quaternion.identity, parent);
         EventsManager.TriggerEvent("reset");
         Assert.False(shot.activeSelf);
