@@ -270,18 +270,18 @@ public class AudioManager
     {
         uint id = AkSoundEngine.GetIDFromString(eventName);
 
-        AudioReference tmpRef = null;
+        AudioReference stopped = null;
 
         foreach (AudioReference ad in allAudio)
         {
             if (ad.eventName == eventName)
             {
                 AkSoundEngine.ExecuteActionOnEvent(id, AkActionOnEventType.AkActionOnEventType_Stop, ad.SoundHolder, (int)(fade * 1000), AkCurveInterpolation.AkCurveInterpolation_Sine);
-                tmpRef = ad;
+                stopped = ad;
                 break;
             }
         }
-        allAudio.Remove(tmpRef);
+        allAudio.Remove(stopped);
     }
 
     /// <summary>
@@ -361,10 +361,10 @@ public class AudioManager
     /// </summary>
     static void EndofSoundCallback (object in_cookie, AkCallbackType in_type, AkCallbackInfo in_info)
     {
-        AudioReference tmpRef = (AudioReference) in_cookie;
-		if (in_type == AkCallbackType.AK_EndOfEvent && AudioManager.allAudio.Contains(tmpRef))
+        AudioReference finished = (AudioReference) in_cookie;
+		if (in_type == AkCallbackType.AK_EndOfEvent && AudioManager.allAudio.Contains(finished))
 		{
-            AudioManager.allAudio.Remove(tmpRef);
+            AudioManager.allAudio.Remove(finished);
 		}
     }
 }

@@ -64,16 +64,16 @@ public class ShopManager : MonoBehaviour
         }
 
         // GetUpgradeCost returns -1 when no higher tier exists, which shows the Max state.
-        var nextStage = Singleton<UpgradeManager>.Instance.GetUpgradeCost(Singleton<UpgradeManager>.Instance.UpgradeInfos[CurrentItem].Upgrade.Tag);
-        if (nextStage != -1)
+        var nextStageCost = Singleton<UpgradeManager>.Instance.GetUpgradeCost(Singleton<UpgradeManager>.Instance.UpgradeInfos[CurrentItem].Upgrade.Tag);
+        if (nextStageCost != -1)
         {
             upgradeCostObject.gameObject.SetActive(true);
             upgradeMaxObject.gameObject.SetActive(false);
             upgradeButtonText.text = "Upgrade";
-            upgradeCostText.text = nextStage.ToString();
+            upgradeCostText.text = nextStageCost.ToString();
             // The button is enabled only when the saved currency covers the cost, for example 300
             // cost against 250 currency leaves it disabled.
-            if (nextStage > Singleton<ReadWriteSaveManager>.Instance.GetData("stats_currency", 0))
+            if (nextStageCost > Singleton<ReadWriteSaveManager>.Instance.GetData("stats_currency", 0))
             {
                 upgradeButtonController.Interactable = false;
             }

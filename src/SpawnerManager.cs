@@ -164,7 +164,7 @@ public class SpawnerManager : Singleton<SpawnerManager>
             HazardController spawnHazardController = spawnObject.GetComponent<HazardController>();
             spawnHazardController.Initialize(spawnHazardController.GetType().ToString(), true, false);
 
-            Collider2D cluster = spawnHazardController.GetCollider();
+            Collider2D spawnCollider = spawnHazardController.GetCollider();
 
             Vector2 spawnScaleCurrent = spawnObject.transform.localScale;
 
@@ -174,7 +174,7 @@ public class SpawnerManager : Singleton<SpawnerManager>
 
             spawnHazardController.SetScale(scalePadded);
 
-            if (cluster != null)
+            if (spawnCollider != null)
             {
                 ContactFilter2D contactFilter = new ContactFilter2D();
                 // At most maxHazardsToClear overlapping hazards are despawned; any beyond that
@@ -183,7 +183,7 @@ public class SpawnerManager : Singleton<SpawnerManager>
 
                 // A default ContactFilter2D matches every layer, so each collider found is
                 // expected to carry a HazardController.
-                Physics2D.OverlapCollider(cluster, contactFilter, results);
+                Physics2D.OverlapCollider(spawnCollider, contactFilter, results);
 
                 foreach (Collider2D collider in results)
                 {
@@ -265,14 +265,14 @@ public class SpawnerManager : Singleton<SpawnerManager>
             { Difficulty.Impossible, new List<Cluster>() }
         };
 
-        List<Cluster> differentDifficultyClusters = null;
+        List<Cluster> difficultyClusters = null;
 
         foreach (Cluster cluster in Clusters)
         {
             // The lookup always succeeds because every Difficulty key is added above.
-            ClusterDictionary.TryGetValue(cluster.Difficulty, out differentDifficultyClusters);
+            ClusterDictionary.TryGetValue(cluster.Difficulty, out difficultyClusters);
 
-            differentDifficultyClusters.Add(cluster);
+            difficultyClusters.Add(cluster);
         }
     }
     private void CheckSpawnZone()
