@@ -40,8 +40,6 @@ public class BankManager : Singleton<BankManager>
     {
         // The integer Random.Range excludes its max, hence the +1. With 5 to 10 and a multiplier
         // of 2, the reward is an even value from 10 to 20.
-        int bounty = Random.Range(minCurrencyReward, maxCurrencyReward + 1) * UpgradeManager.Instance.GetUpgradeEffect("gem multiplier", 1);
-
-        return bounty;
+        return Random.Range(minCurrencyReward, maxCurrencyReward + 1) * UpgradeManager.Instance.GetUpgradeEffect("gem multiplier", 1);
     }
 }

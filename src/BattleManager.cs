@@ -213,8 +213,7 @@ public class BattleManager : Singleton<BattleManager>
                 Debug.LogError("No Maneuvers are available. Using default Maneuver.");
 
                 // If all difficulty move collections are empty, just return a new Maneuver
-                appropriateManeuvers = new List<Maneuver>() { new Maneuver(null, NemesisTrigger.Blizzard) };
-                return appropriateManeuvers;
+                return new List<Maneuver>() { new Maneuver(null, NemesisTrigger.Blizzard) };
             }
 
             // Attempt to get the next populated difficulty move collection
@@ -282,7 +281,7 @@ public class BattleManager : Singleton<BattleManager>
 
             if (nemesisController.HealthPercentage() <= 0)
             {
-                SocialManager.Instance.SubmitAchievement(1, "I killed him");
+                SocialManager.Instance.SubmitAchievement(1, SocialManager.Killed_Auster);
                 SocialManager.Instance.UploadScore(ReadWriteSaveManager.Instance.GetData("stats_auster_kills", 0, false), "YOUR_LEADERBOARD_ID");
 
                 HideHealthBar();

@@ -32,9 +32,7 @@ public class CreditsManager : MonoBehaviour
 
     private void Awake()
     {
-        string text = Singleton<TextProcessorManager>.Instance.ProcessText(creditsTextFile.text, headerTemplate, nameTemplate, normalTemplate);
-
-        textUI.text = text;
+        textUI.text = Singleton<TextProcessorManager>.Instance.ProcessText(creditsTextFile.text, headerTemplate, nameTemplate, normalTemplate);
     }
     private void OnEnable()
     {

@@ -50,7 +50,7 @@ public class HeartsManager : Singleton<HeartsManager>
         heartsPerRow = Mathf.Max(heartsPerRow, 1);
 
         // For example, 7 hearts with 4 per row gives 2 rows, each half the parent height.
-        heartRows = (int)Mathf.Ceil((float)hearts / (float)heartsPerRow);
+        heartRows = (int)Mathf.Ceil((float)hearts / heartsPerRow);
 
         heartWidth = 1f / heartsPerRow;
         heartHeight = 1f / heartRows;
@@ -63,7 +63,7 @@ public class HeartsManager : Singleton<HeartsManager>
 
             // (i - 1) / heartsPerRow is integer division, giving the zero-based row, so Ceil has
             // no further effect.
-            newHeart.GetComponent<RectTransform>().anchorMin = new Vector2(Mathf.Clamp(1f - ((i - Mathf.Floor((i - 1) / heartsPerRow) * heartsPerRow)) * heartWidth, 0f, 1f), Mathf.Clamp(1f - heartHeight * (Mathf.Ceil((float)((i - 1) / heartsPerRow)) + 1f), 0f, 1f));
+            newHeart.GetComponent<RectTransform>().anchorMin = new Vector2(Mathf.Clamp(1f - ((i - Mathf.Floor((i - 1) / heartsPerRow) * heartsPerRow)) * heartWidth, 0f, 1f), Mathf.Clamp(1f - heartHeight * (Mathf.Ceil((i - 1) / heartsPerRow) + 1f), 0f, 1f));
             newHeart.GetComponent<RectTransform>().anchorMax = new Vector2(Mathf.Clamp(newHeart.GetComponent<RectTransform>().anchorMin.x + heartWidth, 0f, 1f), Mathf.Clamp(newHeart.GetComponent<RectTransform>().anchorMin.y + heartHeight, 0f, 1f));
         }
     }

@@ -14,9 +14,7 @@ public class InfoPopupController : MonoBehaviour
 
     public void Refresh(TextAsset textFile)
     {
-        string textToShow = TextProcessorManager.Instance.ProcessText(textFile.text, headerTemplate, subHeaderTemplate, normalTemplate);
-
-        text.text = textToShow;
+        text.text = TextProcessorManager.Instance.ProcessText(textFile.text, headerTemplate, subHeaderTemplate, normalTemplate);
 
         // Scrolls the content back to the top for each new text.
         Content.anchoredPosition = new Vector2(0f, 0f);

@@ -138,7 +138,7 @@ public class PlayableTutorialManager : Singleton<PlayableTutorialManager> {
 				else {
 					framesToShowInfoCurrent = 0;
 				}
-				imageProgressBar.fillAmount = (float)framesToShowInfoCurrent / (float)framesToShowInfoMax;
+				imageProgressBar.fillAmount = (float)framesToShowInfoCurrent / framesToShowInfoMax;
 				break;
 		}
 	}

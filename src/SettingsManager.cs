@@ -160,7 +160,7 @@ public class SettingsManager : MonoBehaviour
 
     public void OpenBugFeedbackReport()
     {
-        Application.OpenURL(bugFeedbackReportURL.ToString());
+        Application.OpenURL(bugFeedbackReportURL);
         Singleton<SocialManager>.Instance.SubmitAchievement(100d, "ACHIEVEMENT_ID_PLACEHOLDER");
     }
 }

@@ -157,8 +157,6 @@ public class SpawnerManager : Singleton<SpawnerManager>
 
             Vector2 spawnPosition = new Vector2(spawnX, spawnY);
 
-            Quaternion spawnRotation = Quaternion.identity;
-
             GameObject spawnObject = Singleton<PoolManager>.Instance.Instantiate(spawnPrefab, spawnPosition, Quaternion.identity, Singleton<SpawnerManager>.Instance.transform);
 
             HazardController spawnHazardController = spawnObject.GetComponent<HazardController>();

@@ -94,7 +94,7 @@ public class TitleManager : MonoBehaviour
                 text.text = input;
                 break;
             case "!name":
-                text.text = Application.productName.ToString();
+                text.text = Application.productName;
                 logo.gameObject.SetActive(false);
                 break;
             case "!logo":
