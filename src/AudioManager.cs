@@ -65,7 +65,7 @@ public class AudioManager
     /// </summary>
     static bool masterPause;
 
-#region Enteries
+#region Entries
     public const string GamePlay_Music                          = "mx_trk_ful_startMX";
     public const string Alpy_Death                              = "sfx_alp_col_death";
     public const string Alpy_Hit                                = "sfx_alp_col_hit";
@@ -141,7 +141,7 @@ public class AudioManager
 
     public static void LoadBank(string eventName)
     {
-        //LoadBank initally seperated to allow for limiting memory use at soma point in time
+        //LoadBank initially separated to allow for limiting memory use at some point in time
         AkSoundEngine.LoadBank(eventName, AkSoundEngine.AK_DEFAULT_POOL_ID, out bankID);
     }
 

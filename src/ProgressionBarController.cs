@@ -7,7 +7,7 @@ public class ProgressionBarController : MonoBehaviour
     private float meterCorrection;
 
     public bool meterReset;
-    //Usetele for Nemesis resetting the proogress bar
+    //Set when the Nemesis is defeated, to drain the progress bar
 
     private void Update()
     {

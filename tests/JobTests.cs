@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The jobs of PLAYER.md, each played through the player's "Game" scene with the commands a person types.
+/// What a player does with the game, each part played through the player's "Game" scene with the commands a person types.
 /// </summary>
 public class JobTests
 {
